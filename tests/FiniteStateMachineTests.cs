@@ -8,10 +8,14 @@ namespace StateMachine.Tests
     {
         private class RecordingAction : ITransitionAction
         {
-            public List<string> Log = new List<string>();
+            private List<string> m_log;
+            public RecordingAction(List<string> log)
+            {
+                m_log = log;
+            }
             public void Execute(string currentStateName)
             {
-                Log.Add("objects:" + currentStateName);
+                m_log.Add("objects:" + currentStateName);
             }
         }
         private class FixedCondition : IConditionAction
@@ -27,15 +31,14 @@ namespace StateMachine.Tests
         public void BuildsStatesAndFiresTransitionsAddedInAllFourForms()
         {
             FiniteStateMachine machine = new FiniteStateMachine();
-            RecordingAction objectAction = new RecordingAction();
-            List<string> log = objectAction.Log;
+            List<string> log = new List<string>();
             State a = machine.AddState("A");
             Assert.Same(a, machine.AddState("A"));
             Assert.Same(a, machine["A"]);
             a.Add("plain", "B");
             machine.AddState("B").Add("delegate", "C", s => log.Add("delegate:" + s));
             machine.AddState("C").Add("guarded", "D", s => log.Add("guarded:" + s), s => false);
-            machine.AddState("D").Add("objects", "A", objectAction, new FixedCondition { Open = true });
+            machine.AddState("D").Add("objects", "A", new RecordingAction(log), new FixedCondition { Open = true });
             machine.Start("A");
 
             machine.Trigger("plain");
