@@ -82,12 +82,11 @@ namespace StateMachine
             Add(triggerName, nextStateName, new DelegateTransitionAction(transitionAction), null);
         }
         /// <summary>
-        /// A null conditiontest is still wrapped here, so the trigger gets a condition entry and
-        /// Test will invoke the null delegate.
+        /// A null conditiontest adds no condition entry, so Test reports the trigger as unguarded.
         /// </summary>
         public void Add(string triggerName, string nextStateName, StateTransitionActionDelegate transitionAction, StateTransitionConditionActionDelegate conditiontest)
         {
-            Add(triggerName, nextStateName, new DelegateTransitionAction(transitionAction), new DelegateTransitionConditionAction(conditiontest));
+            Add(triggerName, nextStateName, new DelegateTransitionAction(transitionAction), conditiontest == null ? null : new DelegateTransitionConditionAction(conditiontest));
         }
         public void Add(string triggerName, string nextStateName)
         {

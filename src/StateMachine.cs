@@ -66,11 +66,12 @@ namespace StateMachine
             {
                 
             }
+            // Throws KeyNotFoundException if the target state was never added, before the action
+            // runs.
+            State nextState = m_states[transition.NextStateName];
             // The action runs with the old state's name before the current state changes.
             transition.Execute(m_currentState.Name);
-            // Throws KeyNotFoundException if the target state was never added, after the action
-            // has already run.
-            m_currentState = m_states[transition.NextStateName];
+            m_currentState = nextState;
             // The "final" state is whichever name sits last in the dictionary's key enumeration,
             // so reaching it raises FinalStateReached on every arrival.
             if (m_currentState.Name == stateNames()[stateNames().Length - 1])

@@ -103,7 +103,7 @@ namespace StateMachine.Tests
             Assert.False(actionRan);
 
             Assert.Throws<KeyNotFoundException>(() => machine.Trigger("lost"));
-            Assert.True(actionRan);
+            Assert.False(actionRan);
             Assert.Equal("A", machine.CurrentState.Name);
         }
 
