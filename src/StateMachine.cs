@@ -53,19 +53,7 @@ namespace StateMachine
         /// </summary>
         public void Trigger(string triggerName)
         {
-            State.Transition transition;
-            try
-            {
-                transition = m_currentState[triggerName];
-            }
-            catch (Exception exc)
-            {
-                throw exc;
-            }
-            finally
-            {
-                
-            }
+            State.Transition transition = m_currentState[triggerName];
             // Throws KeyNotFoundException if the target state was never added, before the action
             // runs.
             State nextState = m_states[transition.NextStateName];
